@@ -5,7 +5,6 @@ using System.IO;
 using System.Reflection;
 using System.Drawing.Printing;
 using System.Media;
-using ZENTEFEN;
 using WinCalverex.Properties;
 
 namespace WinCalverex

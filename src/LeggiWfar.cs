@@ -340,8 +340,8 @@ namespace WinCalverex
 
         /// <summary>
         /// Queues the request and, unless suono is 3, shows a confirmation window in the
-        /// lower-right corner of the screen. The 240 passed to the form comes from the code as it
-        /// stands. If the form did not already record an answer, Yes and No become si_disp and
+        /// lower-right corner of the screen; the form keeps its own max_wait of 240. If the form did
+        /// not already record an answer, Yes and No become si_disp and
         /// no_disp. The answer is sent, and on failure it is marked for contatta_server to send
         /// again.
         /// </summary>
@@ -352,7 +352,7 @@ namespace WinCalverex
             // potrebbe essere scomodo avere finestre 'modall' che tolgono visualizzazione a tutto! NO RIPENSANDOCI è UTILE
             if (Program.Conf.suono != 3)
             {
-                FormChiediConferma f = new FormChiediConferma(msg, Program.Conf.suono, 240, commQueue);
+                FormComunicazione f = new FormComunicazione(msg, Program.Conf.suono, commQueue);
                 f.Location = new System.Drawing.Point(Screen.PrimaryScreen.WorkingArea.Width - f.Size.Width, Screen.PrimaryScreen.WorkingArea.Height - f.Size.Height);
 
                 DialogResult r = f.ShowDialog();
@@ -403,7 +403,7 @@ namespace WinCalverex
             commQueue.aggiungi_messaggio(msg_arrivato);
             if (Program.Conf.suono != 3)
             {
-                FormPrenotazione f = new FormPrenotazione(msg_arrivato, Program.Conf.suono, commQueue);
+                FormComunicazione f = new FormComunicazione(msg_arrivato, Program.Conf.suono, commQueue);
                 f.Location = new Point(Screen.PrimaryScreen.WorkingArea.Width - f.Size.Width, Screen.PrimaryScreen.WorkingArea.Height - f.Size.Height);
                 f.ShowDialog();
             }

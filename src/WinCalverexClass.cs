@@ -9,9 +9,6 @@ using System.Net.Security;
 
 using Microsoft.Win32;
 
-using Zentefen;
-using ZENTEFEN_WIN;
-using mwFunzioni;
 
 namespace WinCalverex
 {
@@ -54,6 +51,16 @@ namespace WinCalverex
         }
     }
 
+
+    public enum stato_richieste
+    {
+        richiesta_preparata,
+        richiesta_inviata,
+        richiesta_fallita,
+        richiesta_scaduta,
+        risposta_ok,
+        risposta_nok
+    }
 
     public class dati_cerca
     {
