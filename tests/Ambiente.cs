@@ -60,7 +60,7 @@ namespace WinCalverex.Tests
             for (int i = 0; ; i++)
             {
                 try { File.WriteAllText(p, s); return; }
-                catch (IOException) { if (i > 100) throw; System.Threading.Thread.Sleep(20); }
+                catch (IOException) { if (i > 100) throw; GC.Collect(); System.Threading.Thread.Sleep(20); }
             }
         }
     }

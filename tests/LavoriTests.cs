@@ -1,0 +1,355 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using System.Windows.Forms;
+using UFI.WIN;
+using Xunit;
+
+namespace WinCalverex.Tests
+{
+    // un test per ogni lavoro del programma, attraverso le sue classi come le unisce Program
+    public class LavoriTests
+    {
+        public const string Minsan = "100000011";
+
+        internal static void Cerca(FormCercaProd fc, string testo)
+        {
+            fc.txtMinsan.Text = testo;
+            Ambiente.Chiama(fc, "btnCerca1_Click", null, EventArgs.Empty);
+        }
+
+        internal static DataGridView Griglia(Form f)
+        {
+            return (DataGridView)Ambiente.Campo(f, "dataGridView1");
+        }
+
+        // righe della griglia come "nome|telefono|km" oppure, con stato, "nome|km|stato"
+        internal static string[] Righe(Form f, bool stato = false)
+        {
+            return Griglia(f).Rows.Cast<DataGridViewRow>().Select(r => r.Cells[1].Value + "|" + (stato ? "" : r.Cells[2].Value + "|") + r.Cells[5].Value
+                + (stato ? "|" + r.Cells[4].Value : "")).ToArray();
+        }
+
+        internal static Thread Avvia(LeggiWfar lw)
+        {
+            Thread t = new Thread(lw.start);
+            t.IsBackground = true;
+            t.Start();
+            return t;
+        }
+
+        static int ChecksumBanca(string codice)
+        {
+            return int.Parse(Banca.Chiedi(codice, "BDMT|" + codice)[0]);
+        }
+
+        static int ChecksumProgramma(LeggiWfar lw)
+        {
+            return (int)Ambiente.Chiama(lw, "check_checksum", Ambiente.Chiama(lw, "leggi_magazzino"));
+        }
+
+        [Fact]
+        public void Magazzino_ArrivaAllaBancaDati_PoiLeVariazioni_LicenzaErrataBlocca()
+        {
+            using (new Banca())
+            {
+                Ambiente.Conf("F0001", Banca.Licenza("F0001"));
+                Ambiente.ScriviFarma3("10000001100003", "10000003500001", "10000005000002");
+                LeggiWfar lw = new LeggiWfar(Program.Conf.licenza, "F0001", new Messaggi());
+                Thread t = Avvia(lw);
+                try
+                {
+                    Ui.Attendi(() => ChecksumBanca("F0001") == ChecksumProgramma(lw));
+                    int primo = ChecksumBanca("F0001");
+
+                    // quantita' cambiata e prodotto tolto: passano dallo spool
+                    Ambiente.ScriviFarma3("10000001100001", "10000005000002");
+                    Ui.Attendi(() => ChecksumBanca("F0001") != primo && ChecksumBanca("F0001") == ChecksumProgramma(lw));
+                    string spool = File.ReadAllText(Path.Combine(Ambiente.Dati, "UFIList.dat"));
+                    Assert.Equal(new[] { "00000000000001", "000000000CCCCC" }, spool.TrimEnd('\n').Split('\n').OrderBy(r => r));
+                }
+                finally
+                {
+                    t.Abort();
+                }
+
+                Ambiente.Conf("F0003", "sbagliata");
+                bool bloccato = false;
+                LeggiWfar lw2 = new LeggiWfar("sbagliata", "F0003", new Messaggi());
+                lw2.StatusBlocked += delegate { bloccato = true; };
+                t = Avvia(lw2);
+                Ui.Attendi(() => bloccato);
+                t.Abort();
+            }
+        }
+
+        [Fact]
+        public void RicercaPerCodice_ElencaInOrdine_NomiSoloDelProprioMagazzino()
+        {
+            using (new Banca())
+            {
+                foreach (string f in new[] { "F0002", "F0003", "F0004", "F0005" })
+                    Banca.Giacenza(f, Minsan, "00002");
+                Ambiente.Conf("F0001", Banca.Licenza("F0001"));
+                string[] righe = null;
+                List<string> messaggi = new List<string>();
+
+                Ui.Esegui(() =>
+                {
+                    FormCercaProd fc = new FormCercaProd(Program.Conf.licenza);
+                    Cerca(fc, Minsan);
+                    Cerca(fc, "100000124");
+                    Cerca(fc, "");
+                }, f =>
+                {
+                    if (f is FormDisponibilita && righe == null && Griglia(f).Rows.Count == 4)
+                    {
+                        righe = Righe(f);
+                        f.BeginInvoke(new Action(f.Close));
+                    }
+                    ChiudiMessaggio(f, messaggi);
+                });
+
+                Assert.Equal(new[] { "Farmacia del Corso|02 5550102|3.3", "Farmacia Comunale|0382 555104|31.2", "Farmacia 3||6.8", "Farmacia 4||" }, righe);
+                Assert.Equal(new[] { "Nessuna delle 4 farmacie interrogate ha la quantita' richiesta in giacenza" }, messaggi);
+            }
+        }
+
+        internal static void ChiudiMessaggio(Form f, List<string> messaggi, DialogResult r = DialogResult.OK)
+        {
+            string m = Ui.Messaggio(f);
+            if (m != null && f.Tag == null)
+            {
+                f.Tag = m;
+                messaggi.Add(m);
+                Ui.Rispondi(f, r);
+            }
+        }
+
+        [Fact]
+        public void RicercaPerNome_IlProdottoSceltoFinisceNelCampo()
+        {
+            using (new Banca())
+            {
+                Ambiente.Conf("F0001", Banca.Licenza("F0001"));
+                string scelto = null;
+                string[] elenco = null;
+                List<string> messaggi = new List<string>();
+
+                Ui.Esegui(() =>
+                {
+                    FormCercaProd fc = new FormCercaProd(Program.Conf.licenza);
+                    Cerca(fc, "paracetamolo");
+                    scelto = fc.txtMinsan.Text;
+                    Cerca(fc, "paracetamolo 2000");
+                }, f =>
+                {
+                    if (f is FrmListProd && elenco == null)
+                    {
+                        ListBox l = f.Controls.OfType<ListBox>().First();
+                        elenco = l.Items.Cast<string>().ToArray();
+                        f.BeginInvoke(new Action(() =>
+                        {
+                            l.SelectedIndex = 1;
+                            f.Controls.OfType<Button>().First(b => b.Text == "OK").PerformClick();
+                        }));
+                    }
+                    ChiudiMessaggio(f, messaggi);
+                });
+
+                Assert.Equal(2, elenco.Length);
+                Assert.Equal("100000023", scelto);
+                Assert.Equal(new[] { "Nessun prodotto trovato" }, messaggi);
+            }
+        }
+
+        // la farmacia codice risponde alla richiesta ricevuta: contatta_server finche' la sua
+        // finestra non ha la risposta, poi ancora una volta per inviarla
+        internal static void Risponde(string codice)
+        {
+            Configurazione mia = Program.Conf;
+            Messaggi coda = new Messaggi();
+            Program.Conf = Ambiente.Conf(codice, Banca.Licenza(codice));
+            LeggiWfar lw = new LeggiWfar(Program.Conf.licenza, codice, coda);
+            Func<bool> risposto = () =>
+            {
+                try { return coda.risposte_da_inviare() != null; }
+                catch (InvalidOperationException) { return false; }
+            };
+            while (!risposto())
+            {
+                Ambiente.Chiama(lw, "contatta_server");
+                Thread.Sleep(200);
+            }
+            Ambiente.Chiama(lw, "contatta_server");
+            Program.Conf = mia;
+        }
+
+        // F0001 cerca Minsan, sceglie le farmacie nell'ordine dato e chiede conferma; risposte dice
+        // quale pulsante preme ciascuna farmacia che risponde; quando fine(righe) e' vera preme
+        // Chiudi. Torna le righe "nome|km|stato" viste per ultime e i messaggi
+        internal static string[] Richiedi(string[] scelte, Dictionary<string, string> risposte, Func<string[], bool> fine, List<string> messaggi)
+        {
+            Ambiente.Conf("F0001", Banca.Licenza("F0001"));
+            string[] righe = null;
+            int fase = 0;
+            DateTime limite = DateTime.Now.AddSeconds(40);
+
+            Ui.Esegui(() =>
+            {
+                FormCercaProd fc = new FormCercaProd(Program.Conf.licenza);
+                Cerca(fc, Minsan);
+            }, f =>
+            {
+                ChiudiMessaggio(f, messaggi, DialogResult.Yes);
+                if (f is FormComunicazione && f.Tag == null && risposte.ContainsKey(Program.Conf.CodiceFarmacia))
+                {
+                    f.Tag = "";
+                    Ui.Clicca(f, risposte[Program.Conf.CodiceFarmacia]);
+                }
+                if (!(f is FormDisponibilita))
+                    return;
+                List<dati_cerca> lst = (List<dati_cerca>)Ambiente.Campo(f, "lst_dati");
+                if (fase == 0 && lst != null && lst.Count > 0 && Griglia(f).Rows.Count == lst.Count)
+                {
+                    fase = 1;
+                    f.BeginInvoke(new Action(() =>
+                    {
+                        foreach (string u in scelte)
+                            Ambiente.Chiama(f, "dataGridView1_CellMouseClick", null, new DataGridViewCellMouseEventArgs(0, lst.FindIndex(d => d.uname == u), 0, 0, new MouseEventArgs(MouseButtons.Left, 1, 0, 0, 0)));
+                        Ambiente.Chiama(f, "btnRichiesta_Click", null, EventArgs.Empty);
+                    }));
+                }
+                else if (fase == 1 && Griglia(f).Rows.Count == scelte.Length)
+                {
+                    fase = 2;
+                    new Thread(() =>
+                    {
+                        foreach (string codice in risposte.Keys)
+                            Risponde(codice);
+                    }) { IsBackground = true }.Start();
+                }
+                else if (fase == 2)
+                {
+                    righe = Righe(f, true);
+                    if (fine(righe) || DateTime.Now > limite)
+                    {
+                        fase = 3;
+                        f.BeginInvoke(new Action(() => Ambiente.Chiama(f, "btnChiudi_Click", null, EventArgs.Empty)));
+                    }
+                }
+            });
+            return righe;
+        }
+
+        static bool Finali(string[] righe)
+        {
+            return righe.All(r => r.EndsWith("disponibile"));
+        }
+
+        [Fact]
+        public void Richiesta_SiENo_ArrivanoAlleRigheDelleFarmacie()
+        {
+            using (new Banca())
+            {
+                Banca.Giacenza("F0002", Minsan, "00002");
+                Banca.Giacenza("F0004", Minsan, "00001");
+                List<string> messaggi = new List<string>();
+                string[] righe = Richiedi(new[] { "F0002", "F0004" }, new Dictionary<string, string> { { "F0002", "btnYes" }, { "F0004", "btnNo" } }, Finali, messaggi);
+
+                Assert.Equal(new[] { "Farmacia del Corso|3.3|prodotto disponibile", "Farmacia Comunale|31.2|prodotto non disponibile" }, righe);
+                Assert.Empty(messaggi);
+            }
+        }
+
+        [Fact]
+        public void Richiesta_ChiudendoConRichiesteInAttesaLeAnnulla()
+        {
+            using (new Banca())
+            {
+                Banca.Giacenza("F0002", Minsan, "00002");
+                List<string> messaggi = new List<string>();
+                Richiedi(new[] { "F0002" }, new Dictionary<string, string>(), r => r[0].EndsWith("richiesta inviata"), messaggi);
+
+                Assert.Equal(new[] { "Le richieste pendenti saranno annullate!\nVuoi veramente uscire?" }, messaggi);
+                Assert.Equal("1", Banca.Chiedi("F0001", "BDCP|3|" + Minsan + "|1|F0002")[0]);
+            }
+        }
+
+        [Fact]
+        public void Comunicazioni_MostrateEChiuse_LaRispostaPartePoll()
+        {
+            using (new Banca(porta_relay: 8878, farmacia_relay: "F0003"))
+            {
+                Ambiente.Conf("F0003", Banca.Licenza("F0003"));
+                LeggiWfar lw = new LeggiWfar(Program.Conf.licenza, "F0003", new Messaggi());
+                TtfClient relay = new TtfClient("127.0.0.1", 8878);
+                List<string> viste = new List<string>();
+                bool letta_prima_del_poll = true;
+
+                Ui.Esegui(() =>
+                {
+                    Ambiente.Chiama(lw, "contatta_server");
+                    Ui.Attendi(() => viste.Count == 1 && !Application.OpenForms.OfType<FormComunicazione>().Any());
+                    letta_prima_del_poll = relay.controlla_validita_messaggio("1");
+                    Ambiente.Chiama(lw, "contatta_server");
+                    Ui.Attendi(() => viste.Count == 2 && !Application.OpenForms.OfType<FormComunicazione>().Any());
+                    Ambiente.Chiama(lw, "contatta_server");
+                }, f =>
+                {
+                    if (f is FormComunicazione && f.Tag == null)
+                    {
+                        f.Tag = "";
+                        viste.Add(((Label)Ambiente.Campo(f, "lblFrom")).Text + "|" + ((Label)Ambiente.Campo(f, "lblSubj")).Text + "|" + ((TextBox)Ambiente.Campo(f, "lblTxt")).Text);
+                        Ui.Clicca(f, "btnChiudi");
+                    }
+                });
+
+                Assert.Equal("Consorzio Esempio|Aggiornamento del servizio|Da lunedi' il servizio sara' sospeso dalle 2 alle 4." + Environment.NewLine + "Grazie per la collaborazione.", viste[0]);
+                Assert.StartsWith("Farmacia in provincia di MI|Prenotazione ritiro|", viste[1]);
+                Assert.False(letta_prima_del_poll);
+                Assert.True(relay.controlla_validita_messaggio("1"));
+                Assert.True(relay.controlla_validita_messaggio("2"));
+            }
+        }
+
+        [Fact]
+        public void ModalitaRelay_DatiDalServerLocale_LaComunicazioneSiChiudeQuandoRisposta()
+        {
+            using (new Banca(porta_relay: 8878, farmacia_relay: "F0003"))
+            {
+                Banca.Giacenza("F0001", Minsan, "00002");
+                Ambiente.Conf("", "sbagliata").modalita = 1;
+                string[] righe = null;
+                bool chiusa = false;
+
+                Ui.Esegui(() =>
+                {
+                    FormCercaProd fc = new FormCercaProd(Program.Conf.licenza);
+                    Cerca(fc, Minsan);
+
+                    LeggiWfar lw = new LeggiWfar("", "", new Messaggi());
+                    Ambiente.Chiama(lw, "contatta_server");
+                    Ui.Attendi(() => Application.OpenForms.OfType<FormComunicazione>().Any());
+                    // risposta data altrove: il server locale la segnala e la finestra si chiude
+                    Banca.Chiedi("F0003", "BDRM|1|0");
+                    Ui.Attendi(() => !Application.OpenForms.OfType<FormComunicazione>().Any());
+                    chiusa = true;
+                }, f =>
+                {
+                    if (f is FormDisponibilita && righe == null && Griglia(f).Rows.Count == 1)
+                    {
+                        righe = Righe(f);
+                        f.BeginInvoke(new Action(f.Close));
+                    }
+                });
+
+                Assert.Equal("F0003", Program.Conf.CodiceFarmacia);
+                Assert.Equal(new[] { "Farmacia 1||6.8" }, righe);
+                Assert.True(chiusa);
+            }
+        }
+    }
+}
