@@ -19,7 +19,7 @@ namespace WinCalverex
         public int numero_record_trasmissione;
         public int partecipa_1000farmacie;
         public int controlla_clipboard;
-        public int suono;                       // 0 novoce.wav, 1 voce.wav, 3 nessuna finestra
+        public int suono;                       // 0 novoce.wav, 1 voce.wav, 3 nessuna finestra, altro silenzio
         public bool debug_log;
     }
 }
