@@ -79,6 +79,10 @@ namespace WinCalverex
                 return;
             }
 
+            // prima di scrivere gli stati restano solo le righe richieste, nell'ordine di lst_dc
+            frmNascondi f = new frmNascondi(fd.nascondi);
+            fd.Invoke(f, lst_dc);
+
             for (int con = 0; con < lst_dc.Count; con++)
             {
                 dati_cerca d = lst_dc[con];
@@ -144,9 +148,6 @@ namespace WinCalverex
 
             frmRefreshNum frn = new frmRefreshNum(fd.refreshNum);
             fd.Invoke(frn, (attese));
-
-            frmNascondi f = new frmNascondi(fd.nascondi);
-            fd.Invoke(f, lst_dc);
 
             // Polls until every request still counted in attese reaches a final state; a request
             // whose status code never becomes 1, 4 or 5 keeps the loop running with no time limit.
@@ -234,18 +235,15 @@ namespace WinCalverex
                                         default:
                                         break;
                                 }
-                                // The connection is closed after the first answered query in a
-                                // pass, and the loop goes on to the next request over that closed
-                                // connection; further requests in the same pass are typically left
-                                // for the next pass five seconds later.
-                                try
-                                {
-                                    ufi.ConClose();
-                                }
-                                catch { }
                             }
                         }
                     }
+                    // ogni passaggio chiede tutte le richieste aperte e chiude una volta sola
+                    try
+                    {
+                        ufi.ConClose();
+                    }
+                    catch { }
                 }
             }
 

@@ -287,6 +287,9 @@ namespace WinCalverex
 
         internal void nascondi(List<dati_cerca> lst_dc)
         {
+            // le righe rimaste seguono l'ordine di lst_dati: lst_dc (lst_request) le segue, cosi' la
+            // riga i e lst_request[i] sono la stessa farmacia
+            lst_dc.Sort((a, b) => lst_dati.IndexOf(a).CompareTo(lst_dati.IndexOf(b)));
             List<DataGridViewRow> removerows = new List<DataGridViewRow>();
             // Rows are collected first and removed afterwards, so the scan's indices still match
             // lst_dati. This only holds while no other row has been removed yet.
@@ -342,8 +345,8 @@ namespace WinCalverex
         internal void imposta_stato(int i, string p, Color c)
         {
             dataGridView1.Rows[i].Cells[4].Value = p;
-            // i indexes both the grid rows and lst_request, so the caller has to keep the visible
-            // rows aligned with the request list.
+            // i indexes both the grid rows and lst_request: nascondi, called before the first
+            // status, leaves the visible rows aligned with the request list.
             dataGridView1.Rows[i].Cells[3].Value = lst_request[i].prov;
             dataGridView1.Rows[i].Cells[2].Value = lst_request[i].telefono;
             dataGridView1.Rows[i].Cells[1].Value = lst_request[i].nome;
@@ -502,9 +505,9 @@ namespace WinCalverex
                     // Each printed row advances by 1.25 times the body font's line height.
                     cur_y = current_y1 + recth1.Height * 1.25F;
                     cur_x = leftMargin;
+                    stampate += 1;
                 }
                 i++;
-                stampate += 1;
             }
             e.Graphics.DrawString(stampate.ToString() + "/" + lblTrovateTotali.Text, fnt_bold, Brushes.Black, p_fin_farm_stampate);
 

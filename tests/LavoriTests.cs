@@ -265,6 +265,37 @@ namespace WinCalverex.Tests
         }
 
         [Fact]
+        public void Richiesta_OgniPassaggioChiedeTutteLeRichiesteAperte()
+        {
+            using (new Banca())
+            {
+                Banca.Giacenza("F0002", Minsan, "00002");
+                Banca.Giacenza("F0004", Minsan, "00001");
+                // F0002 non risponde: il si' di F0004 deve arrivare lo stesso
+                string[] righe = Richiedi(new[] { "F0002", "F0004" }, new Dictionary<string, string> { { "F0004", "btnYes" } },
+                    r => r[1].EndsWith("prodotto disponibile"), new List<string>());
+
+                Assert.Equal("Farmacia Comunale|31.2|prodotto disponibile", righe[1]);
+            }
+        }
+
+        [Fact]
+        public void Richiesta_OgniRigaResta_DellaSuaFarmacia_SceltaInAltroOrdine()
+        {
+            using (new Banca())
+            {
+                Banca.Giacenza("F0002", Minsan, "00002");
+                Banca.Giacenza("F0004", Minsan, "00002");
+                Banca.Giacenza("F0005", Minsan, "00002");
+                // scelte la terza e poi la prima
+                string[] righe = Richiedi(new[] { "F0005", "F0002" }, new Dictionary<string, string> { { "F0002", "btnYes" }, { "F0005", "btnYes" } },
+                    Finali, new List<string>());
+
+                Assert.Equal(new[] { "Farmacia del Corso|3.3|prodotto disponibile", "Farmacia Rurale||prodotto disponibile" }, righe);
+            }
+        }
+
+        [Fact]
         public void Richiesta_ChiudendoConRichiesteInAttesaLeAnnulla()
         {
             using (new Banca())
