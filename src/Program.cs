@@ -28,7 +28,6 @@ namespace WinCalverex
             t.IsBackground = true;
             t.Start();
 
-            Application.EnableVisualStyles();
             FormCercaProd f = new FormCercaProd(Conf.licenza);
             f.ShowDialog();
             return f.errore ? 1 : 0;
