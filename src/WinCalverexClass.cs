@@ -9,7 +9,6 @@ using System.Net.Security;
 
 using Microsoft.Win32;
 
-
 namespace WinCalverex
 {
     public class DatiCercaComparer : IComparer<dati_cerca>

@@ -20,7 +20,7 @@ namespace WinCalverex.Tests
                 LavoriTests.Cerca(fc, LavoriTests.Minsan);
                 if (dopo != null)
                     dopo(fc);
-            }, f => LavoriTests.ChiudiMessaggio(f, messaggi));
+            }, f => Ui.ChiudiMessaggio(f, messaggi));
             return messaggi;
         }
 

@@ -109,22 +109,11 @@ namespace WinCalverex.Tests
                         righe = Righe(f);
                         f.BeginInvoke(new Action(f.Close));
                     }
-                    ChiudiMessaggio(f, messaggi);
+                    Ui.ChiudiMessaggio(f, messaggi);
                 });
 
                 Assert.Equal(new[] { "Farmacia del Corso|02 5550102|3.3", "Farmacia Comunale|0382 555104|31.2", "Farmacia 3||6.8", "Farmacia 4||" }, righe);
                 Assert.Equal(new[] { "Nessuna delle 4 farmacie interrogate ha la quantita' richiesta in giacenza" }, messaggi);
-            }
-        }
-
-        internal static void ChiudiMessaggio(Form f, List<string> messaggi, DialogResult r = DialogResult.OK)
-        {
-            string m = Ui.Messaggio(f);
-            if (m != null && f.Tag == null)
-            {
-                f.Tag = m;
-                messaggi.Add(m);
-                Ui.Rispondi(f, r);
             }
         }
 
@@ -156,7 +145,7 @@ namespace WinCalverex.Tests
                             f.Controls.OfType<Button>().First(b => b.Text == "OK").PerformClick();
                         }));
                     }
-                    ChiudiMessaggio(f, messaggi);
+                    Ui.ChiudiMessaggio(f, messaggi);
                 });
 
                 Assert.Equal(2, elenco.Length);
@@ -171,7 +160,7 @@ namespace WinCalverex.Tests
         {
             Configurazione mia = Program.Conf;
             Messaggi coda = new Messaggi();
-            Program.Conf = Ambiente.Conf(codice, Banca.Licenza(codice));
+            Ambiente.Conf(codice, Banca.Licenza(codice));
             LeggiWfar lw = new LeggiWfar(Program.Conf.licenza, codice, coda);
             Func<bool> risposto = () =>
             {
@@ -203,7 +192,7 @@ namespace WinCalverex.Tests
                 Cerca(fc, Minsan);
             }, f =>
             {
-                ChiudiMessaggio(f, messaggi, DialogResult.Yes);
+                Ui.ChiudiMessaggio(f, messaggi, DialogResult.Yes);
                 if (f is FormComunicazione && f.Tag == null && risposte.ContainsKey(Program.Conf.CodiceFarmacia))
                 {
                     f.Tag = "";

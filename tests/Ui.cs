@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using System.Windows.Forms;
@@ -53,15 +54,13 @@ namespace WinCalverex.Tests
             }
         }
 
-        // testo di un MessageBox di Mono, null per le altre finestre
-        public static string Messaggio(Form f)
+        // chiude un MessageBox di Mono (anche di un altro thread) con la risposta r e ne annota il testo
+        public static void ChiudiMessaggio(Form f, List<string> messaggi, DialogResult r = DialogResult.OK)
         {
-            return f.GetType().Name == "MessageBoxForm" ? (string)Ambiente.Campo(f, "msgbox_text") : null;
-        }
-
-        // risponde a una finestra, anche di un altro thread
-        public static void Rispondi(Form f, DialogResult r)
-        {
+            if (f.GetType().Name != "MessageBoxForm" || f.Tag != null)
+                return;
+            f.Tag = "";
+            messaggi.Add((string)Ambiente.Campo(f, "msgbox_text"));
             f.BeginInvoke(new Action(() => f.DialogResult = r));
         }
 
