@@ -72,10 +72,10 @@ namespace WinCalverex
             switch (suono)
             {
                 case 0:
-                    path_suono = Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetName().CodeBase) + "\\novoce.wav";
+                    path_suono = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location) + "\\novoce.wav";
                     break;
                 case 1:
-                    path_suono = Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetName().CodeBase) + "\\voce.wav";
+                    path_suono = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location) + "\\voce.wav";
                     break;
                 default:
                     path_suono = "";

@@ -26,7 +26,7 @@ namespace WinCalverex.Tests
             {
                 CodiceFarmacia = codice, licenza = licenza, gestionale = 1, porta = "1", path = "",
                 indirizzo_server_ttf_locale = "127.0.0.1", porta_server_ttf_locale = 8878,
-                error_sleep = 200, normal_sleep = 200, numero_record_trasmissione = 2, suono = 2
+                error_sleep = 200, normal_sleep = 200, numero_record_trasmissione = 2, suono = 0
             };
             Program.Conf = c;
             return c;
