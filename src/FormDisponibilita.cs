@@ -287,12 +287,15 @@ namespace WinCalverex
 
         internal void nascondi(List<dati_cerca> lst_dc)
         {
+            // una nuova richiesta dopo invii tutti falliti trova le righe gia' nascoste: restano come sono
+            if (dataGridView1.Rows.Count != lst_dati.Count)
+                return;
             // le righe rimaste seguono l'ordine di lst_dati: lst_dc (lst_request) le segue, cosi' la
             // riga i e lst_request[i] sono la stessa farmacia
             lst_dc.Sort((a, b) => lst_dati.IndexOf(a).CompareTo(lst_dati.IndexOf(b)));
             List<DataGridViewRow> removerows = new List<DataGridViewRow>();
             // Rows are collected first and removed afterwards, so the scan's indices still match
-            // lst_dati. This only holds while no other row has been removed yet.
+            // lst_dati, since no other row has been removed yet.
             for (int i = 0; i < lst_dati.Count; i++)
             {
                 if (!lst_dc.Contains(lst_dati[i]))
@@ -538,6 +541,7 @@ namespace WinCalverex
             LocFinestra lf = PosFinestra.LoadPos("ttf_disponibilita");
             if (lf != null)
             {
+                this.StartPosition = FormStartPosition.Manual;
                 this.Location = lf.point;
                 this.Size = lf.size;
             }
