@@ -16,11 +16,6 @@ namespace UFI.WIN
         NetworkStream stream;
         StreamReader reader;
 
-        // stato lato client di archivio, tabella e lock: la banca dati non ne sa nulla
-        int archivio = -1, tabella = -1;
-        bool regione;
-        string nome_lock;
-
         public win_ufi(string host, int porta)
         {
         }
@@ -121,29 +116,25 @@ namespace UFI.WIN
             return Par.Length > 0 && int.TryParse(util.bytearray_to_string(Par[0]), out n) && n > 0;
         }
 
+        // archivio, tabella, regione e lock: la banca dati sostitutiva non ne ha bisogno
         public void ArcOpen(int archivio)
         {
-            this.archivio = archivio;
         }
 
         public void TabOpen(int tabella)
         {
-            this.tabella = tabella;
         }
 
         public void TabGetRegion()
         {
-            regione = archivio >= 0 && tabella >= 0;
         }
 
         public void InitLock(string nome)
         {
-            nome_lock = nome;
         }
 
         public void CloseLock()
         {
-            nome_lock = null;
         }
     }
 }
