@@ -1,5 +1,8 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
+using System.Drawing;
+using System.Drawing.Printing;
 using System.IO;
 using System.Linq;
 using System.Threading;
@@ -154,6 +157,17 @@ namespace WinCalverex.Tests
             }
         }
 
+        // sceglie le righe date, nell'ordine, e preme "Chiedi conferma"
+        internal static void ChiediConferma(Form f, params int[] righe)
+        {
+            f.BeginInvoke(new Action(() =>
+            {
+                foreach (int r in righe)
+                    Ambiente.Chiama(f, "dataGridView1_CellMouseClick", null, new DataGridViewCellMouseEventArgs(0, r, 0, 0, new MouseEventArgs(MouseButtons.Left, 1, 0, 0, 0)));
+                Ambiente.Chiama(f, "btnRichiesta_Click", null, EventArgs.Empty);
+            }));
+        }
+
         // la farmacia codice risponde alla richiesta ricevuta: contatta_server finche' la sua
         // finestra non ha la risposta, poi ancora una volta per inviarla
         internal static void Risponde(string codice)
@@ -204,12 +218,7 @@ namespace WinCalverex.Tests
                 if (fase == 0 && lst != null && lst.Count > 0 && Griglia(f).Rows.Count == lst.Count)
                 {
                     fase = 1;
-                    f.BeginInvoke(new Action(() =>
-                    {
-                        foreach (string u in scelte)
-                            Ambiente.Chiama(f, "dataGridView1_CellMouseClick", null, new DataGridViewCellMouseEventArgs(0, lst.FindIndex(d => d.uname == u), 0, 0, new MouseEventArgs(MouseButtons.Left, 1, 0, 0, 0)));
-                        Ambiente.Chiama(f, "btnRichiesta_Click", null, EventArgs.Empty);
-                    }));
+                    ChiediConferma(f, scelte.Select(u => lst.FindIndex(d => d.uname == u)).ToArray());
                 }
                 else if (fase == 1 && Griglia(f).Rows.Count == scelte.Length)
                 {
@@ -370,6 +379,156 @@ namespace WinCalverex.Tests
                 Assert.Equal(new[] { "Farmacia 1||6.8" }, righe);
                 Assert.True(chiusa);
             }
+        }
+
+        [Fact]
+        public void Avvio_InviaIlMagazzino_ScriveIlLog_SuonaLaComunicazione()
+        {
+            using (new Banca())
+            {
+                // le impostazioni fornite, con i dati di F0003 che ha una comunicazione in arrivo
+                string home = Path.Combine(Ambiente.Dati, "home");
+                string dati = Path.Combine(home, ".local", "share");
+                Directory.CreateDirectory(dati);
+                File.WriteAllText(Path.Combine(dati, "WinCalverex.xml"), File.ReadAllText(Path.Combine(Banca.Cartella, "..", "..", "..", "src", "WinCalverex.xml"))
+                    .Replace("<CodiceFarmacia></CodiceFarmacia>", "<CodiceFarmacia>F0003</CodiceFarmacia>").Replace("<licenza></licenza>", "<licenza>" + Banca.Licenza("F0003") + "</licenza>")
+                    .Replace("<normal_sleep>30000", "<normal_sleep>500").Replace("<debug_log>false", "<debug_log>true"));
+                File.WriteAllText(Path.Combine(dati, "UFImag.dat"), "10000001100003\r\n" + "#".PadRight(14) + "\r\n");
+                ProcessStartInfo psi = new ProcessStartInfo("mono", "\"" + Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "WinCalverex.exe") + "\"") { UseShellExecute = false };
+                psi.EnvironmentVariables["HOME"] = home;
+                psi.EnvironmentVariables.Remove("XDG_DATA_HOME");
+                Process p = Process.Start(psi);
+                try
+                {
+                    string log = Path.Combine(dati, "ufittf.log");
+                    Ui.Attendi(() => File.Exists(log) && File.ReadAllText(log).Contains("VisualizzaComunicazione"));
+                    // la finestra della comunicazione suona: il programma resta aperto
+                    Thread.Sleep(2000);
+                    Assert.False(p.HasExited);
+                    // checksum: cifre del codice (1+1+1) e della quantita' (3 pezzi inviati come 2)
+                    Assert.Equal("5", Banca.Chiedi("F0003", "BDMT|F0003")[0]);
+                }
+                finally
+                {
+                    if (!p.HasExited)
+                        p.Kill();
+                }
+            }
+        }
+
+        [Fact]
+        public void Disponibilita_SiRiapreDoveEraStataChiusa()
+        {
+            using (new Banca())
+            {
+                Banca.Giacenza("F0002", Minsan, "00002");
+                Ambiente.Conf("F0001", Banca.Licenza("F0001"));
+                Form prima = null;
+                Point aperta = Point.Empty;
+
+                Ui.Esegui(() =>
+                {
+                    FormCercaProd fc = new FormCercaProd(Program.Conf.licenza);
+                    Cerca(fc, Minsan);
+                    Cerca(fc, Minsan);
+                }, f =>
+                {
+                    if (!(f is FormDisponibilita) || Griglia(f).Rows.Count != 1)
+                        return;
+                    if (prima == null)
+                    {
+                        prima = f;
+                        f.BeginInvoke(new Action(() => { f.Location = new Point(30, 40); f.Close(); }));
+                    }
+                    else if (f != prima && aperta.IsEmpty)
+                    {
+                        aperta = f.Location;
+                        f.BeginInvoke(new Action(f.Close));
+                    }
+                });
+
+                Assert.Equal(new Point(30, 40), aperta);
+            }
+        }
+
+        // la pagina di f disegnata dal suo printDoc su una bitmap: "disegnata" se e' una sola e ha
+        // qualcosa sopra, altrimenti cosa non va
+        static string Pagina(Form f)
+        {
+            try
+            {
+                using (Bitmap b = new Bitmap(850, 1100))
+                using (Graphics g = Graphics.FromImage(b))
+                {
+                    g.Clear(Color.White);
+                    PrintPageEventArgs e = new PrintPageEventArgs(g, new Rectangle(100, 100, 650, 900), new Rectangle(0, 0, 850, 1100), new PageSettings());
+                    Ambiente.Chiama(Ambiente.Campo(f, "printDoc"), "OnPrintPage", e);
+                    if (e.HasMorePages)
+                        return "piu' pagine";
+                    for (int x = 0; x < b.Width; x++)
+                        for (int y = 0; y < b.Height; y++)
+                            if (b.GetPixel(x, y).ToArgb() != Color.White.ToArgb())
+                                return "disegnata";
+                    return "vuota";
+                }
+            }
+            catch (Exception e)
+            {
+                return e.ToString();
+            }
+        }
+
+        [Fact]
+        public void Stampa_UnaPaginaPerDisponibilitaEComunicazione()
+        {
+            using (new Banca())
+            {
+                Banca.Giacenza("F0002", Minsan, "00002");
+                Ambiente.Conf("F0001", Banca.Licenza("F0001"));
+                List<string> pagine = new List<string>();
+
+                Ui.Esegui(() =>
+                {
+                    Cerca(new FormCercaProd(Program.Conf.licenza), Minsan);
+                    byte[][] par = new[] { "BDMS", "1", "Consorzio Esempio", "Avviso", "Testo|della comunicazione" }.Select(c => System.Text.Encoding.ASCII.GetBytes(c)).ToArray();
+                    pagine.Add(Pagina(new FormComunicazione(new Messaggio(par), 2, new Messaggi())));
+                }, f =>
+                {
+                    if (f is FormDisponibilita && pagine.Count == 0 && Griglia(f).Rows.Count == 1)
+                        f.BeginInvoke(new Action(() => { pagine.Add(Pagina(f)); f.Close(); }));
+                });
+
+                Assert.Equal(new[] { "disegnata", "disegnata" }, pagine);
+            }
+        }
+
+        [Fact]
+        public void Appunti_CodiceMostrato_CancellaEIncolla()
+        {
+            Ambiente.Conf("F0001", "x");
+            List<string> campo = new List<string>();
+
+            Ui.Esegui(() =>
+            {
+                Clipboard.SetText(Minsan);
+                FormCercaProd fc = new FormCercaProd("x");
+                fc.Shown += delegate
+                {
+                    campo.Add(fc.txtMinsan.Text);
+                    Ambiente.Chiama(fc, "btnRm_Click", null, EventArgs.Empty);
+                    campo.Add(fc.txtMinsan.Text);
+                    Ambiente.Chiama(fc, "btnPaste_Click", null, EventArgs.Empty);
+                    campo.Add(fc.txtMinsan.Text);
+                    Clipboard.SetText("ABC");
+                    Ambiente.Chiama(fc, "btnPaste_Click", null, EventArgs.Empty);
+                    campo.Add(fc.txtMinsan.Text);
+                    fc.posso_chiudere = true;
+                    fc.Close();
+                };
+                fc.ShowDialog();
+            }, f => { });
+
+            Assert.Equal(new[] { Minsan, "", Minsan, Minsan }, campo);
         }
     }
 }
