@@ -23,6 +23,16 @@ namespace WinCalverex.Tests
             s.Stop();
         }
 
+        // quanti messaggi la banca dati ha consegnato alla farmacia codice
+        public int Consegnati(string codice)
+        {
+            int n = 0;
+            foreach (object m in (System.Collections.IEnumerable)Ambiente.Campo(s, "messaggi"))
+                if ((string)Ambiente.Campo(m, "dest") == codice && (bool)Ambiente.Campo(m, "consegnato"))
+                    n++;
+            return n;
+        }
+
         public static string Licenza(string codice)
         {
             return File.ReadAllLines(Path.Combine(Cartella, "farmacie.txt")).First(r => r.StartsWith(codice + "|")).Split('|')[1];

@@ -235,7 +235,8 @@ namespace WinCalverex.Tests
                     if (fine(righe) || DateTime.Now > limite)
                     {
                         fase = 3;
-                        f.BeginInvoke(new Action(() => Ambiente.Chiama(f, "btnChiudi_Click", null, EventArgs.Empty)));
+                        // chiedi scala attese appena dopo aver scritto lo stato: Chiudi aspetta che l'abbia fatto
+                        f.BeginInvoke(new Action(() => { Thread.Sleep(500); Ambiente.Chiama(f, "btnChiudi_Click", null, EventArgs.Empty); }));
                     }
                 }
             });
@@ -384,7 +385,7 @@ namespace WinCalverex.Tests
         [Fact]
         public void Avvio_InviaIlMagazzino_ScriveIlLog_SuonaLaComunicazione()
         {
-            using (new Banca())
+            using (Banca banca = new Banca())
             {
                 // le impostazioni fornite, con i dati di F0003 che ha una comunicazione in arrivo
                 string home = Path.Combine(Ambiente.Dati, "home");
@@ -392,7 +393,7 @@ namespace WinCalverex.Tests
                 Directory.CreateDirectory(dati);
                 File.WriteAllText(Path.Combine(dati, "WinCalverex.xml"), File.ReadAllText(Path.Combine(Banca.Cartella, "..", "..", "..", "src", "WinCalverex.xml"))
                     .Replace("<CodiceFarmacia></CodiceFarmacia>", "<CodiceFarmacia>F0003</CodiceFarmacia>").Replace("<licenza></licenza>", "<licenza>" + Banca.Licenza("F0003") + "</licenza>")
-                    .Replace("<normal_sleep>30000", "<normal_sleep>500").Replace("<debug_log>false", "<debug_log>true"));
+                    .Replace("<normal_sleep>30000", "<normal_sleep>5000").Replace("<debug_log>false", "<debug_log>true"));
                 File.WriteAllText(Path.Combine(dati, "UFImag.dat"), "10000001100003\r\n" + "#".PadRight(14) + "\r\n");
                 ProcessStartInfo psi = new ProcessStartInfo("mono", "\"" + Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "WinCalverex.exe") + "\"") { UseShellExecute = false };
                 psi.EnvironmentVariables["HOME"] = home;
@@ -400,13 +401,13 @@ namespace WinCalverex.Tests
                 Process p = Process.Start(psi);
                 try
                 {
-                    string log = Path.Combine(dati, "ufittf.log");
-                    Ui.Attendi(() => File.Exists(log) && File.ReadAllText(log).Contains("VisualizzaComunicazione"));
-                    // la finestra della comunicazione suona: il programma resta aperto
+                    // checksum: cifre del codice (1+1+1) e della quantita' (3 pezzi inviati come 2)
+                    Ui.Attendi(() => Banca.Chiedi("F0003", "BDMT|F0003")[0] == "5" && banca.Consegnati("F0003") == 1);
+                    // la finestra della comunicazione suona: il programma resta aperto (la prenotazione
+                    // arriva solo al controllo seguente, 5 s dopo)
                     Thread.Sleep(2000);
                     Assert.False(p.HasExited);
-                    // checksum: cifre del codice (1+1+1) e della quantita' (3 pezzi inviati come 2)
-                    Assert.Equal("5", Banca.Chiedi("F0003", "BDMT|F0003")[0]);
+                    Assert.Contains("invia_magazzino", File.ReadAllText(Path.Combine(dati, "ufittf.log")));
                 }
                 finally
                 {
