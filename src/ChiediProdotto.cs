@@ -285,8 +285,12 @@ namespace WinCalverex
                         // quantity field.
                         names = names + "|" + d.uname;
                     }
-                    ufi.inviaQuery("BDCP|4" + "|" + primario + "|" + pezzi + names);
-                    ufi.ReadCommand();
+                    try
+                    {
+                        ufi.inviaQuery("BDCP|4" + "|" + primario + "|" + pezzi + names);
+                        ufi.ReadCommand();
+                    }
+                    catch { }
                     ufi.ConClose();
                 }
             }

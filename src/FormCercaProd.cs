@@ -80,7 +80,14 @@ namespace WinCalverex
                 // load it into the box again.
                 if (s != null && s.Length == 9 && long.TryParse(s, out minsan_check))
                 {
-                    Clipboard.Clear();
+                    // come la lettura, anche la cancellazione puo' trovare gli appunti occupati
+                    try
+                    {
+                        Clipboard.Clear();
+                    }
+                    catch
+                    {
+                    }
                 }
             }
 
@@ -91,7 +98,7 @@ namespace WinCalverex
             if (s.Length > 0)
             {
                 win_ufi
-                    conn;
+                    conn = null;
 
                 // Nine characters that parse as a long are a product code; anything else is
                 // searched as a name.
@@ -194,6 +201,8 @@ namespace WinCalverex
                 catch
                 {
                     MessageBox.Show("Impossibile stabilire la connessione, verificare la configurazione o riprovare piu' tardi", "Errore", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                    if (conn != null && conn.Connesso)
+                        conn.ConClose();
                     abilita_pulsanti(true);
                     return;
                 }
@@ -218,6 +227,8 @@ namespace WinCalverex
                     catch
                     {
                         MessageBox.Show("Errore di comunicazione con il server, n. 1001");
+                        conn.CloseLock();
+                        conn.ConClose();
                         abilita_pulsanti(true);
                         return;
                     }

@@ -185,7 +185,7 @@ namespace WinCalverex
                     }
                     catch
                     {
-                        Console.WriteLine("Impossibile stampare");
+                        MessageBox.Show("Impossibile stampare");
                     }
                 }
             }
@@ -210,7 +210,7 @@ namespace WinCalverex
                         }
                         catch
                         {
-                            Console.WriteLine("Impossibile stampare");
+                            MessageBox.Show("Impossibile stampare");
                         }
                     }
                 }
@@ -268,7 +268,10 @@ namespace WinCalverex
             cur_y += 50;
                         
             cur_y += 3;
-            e.Graphics.DrawLine(new Pen(Brushes.Black, 2f), new PointF(leftMargin, cur_y), new PointF(e.MarginBounds.Width+10, cur_y));
+            using (Pen pen = new Pen(Brushes.Black, 2f))
+            {
+                e.Graphics.DrawLine(pen, new PointF(leftMargin, cur_y), new PointF(e.MarginBounds.Width+10, cur_y));
+            }
             cur_y += 3;
             
             // The body is clipped to the rest of the margin area. Only one page is printed, so
@@ -279,6 +282,12 @@ namespace WinCalverex
 
             // The footer is centred horizontally, one text height below the bottom margin.
             e.Graphics.DrawString("www.farmaco-servizio.example", bold_small_fnt, Brushes.Black, new PointF(e.PageBounds.Width/2 - tmp.Width/2, e.MarginBounds.Bottom + tmp.Height));
+
+            // i font di ogni pagina si rilasciano
+            fnt.Dispose();
+            fnt_bold.Dispose();
+            bold_small_fnt.Dispose();
+            norm_small_fnt.Dispose();
         }
 
         /// <summary>

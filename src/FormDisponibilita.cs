@@ -388,9 +388,7 @@ namespace WinCalverex
                 }
                 catch
                 {
-                    // A printing failure is only written to the console, and the user sees no
-                    // message.
-                    Console.WriteLine("Impossibile stampare");
+                    MessageBox.Show("Impossibile stampare");
                 }
             }
         }
@@ -469,7 +467,10 @@ namespace WinCalverex
             cur_y = current_y_t + recth_t.Height;
 
             cur_y += 3;
-            e.Graphics.DrawLine(new Pen(Brushes.Black, 2), new PointF(leftMargin, cur_y), new PointF((e.MarginBounds.Width + 10), cur_y));
+            using (Pen pen = new Pen(Brushes.Black, 2))
+            {
+                e.Graphics.DrawLine(pen, new PointF(leftMargin, cur_y), new PointF((e.MarginBounds.Width + 10), cur_y));
+            }
             cur_y += 3;
             int i = 0;
             int stampate = 0;
@@ -517,6 +518,12 @@ namespace WinCalverex
             sf = e.Graphics.MeasureString("www.pharmacy-search.example", fnt_bold);
             e.Graphics.DrawString("www.pharmacy-search.example", fnt_bold, Brushes.Black, new PointF(e.PageBounds.Width / 2 - sf.Width / 2,
                 e.MarginBounds.Bottom + sf.Height));
+
+            // i font di ogni pagina si rilasciano
+            fnt_title.Dispose();
+            fnt_title_bold.Dispose();
+            fnt_bold.Dispose();
+            fnt_normal.Dispose();
         }
 
         /// <summary>

@@ -47,7 +47,7 @@ namespace WinCalverex
         /// the server's checksum, flush any spool left over, read the stock, send it all if the
         /// checksums differ, then loop on incremental differences until a spool pass sends
         /// something, which starts a new round. Every exception is swallowed and the outer loop
-        /// starts over. Nothing runs if the configured software has no path or port.
+        /// starts over after error_sleep. Nothing runs if the configured software has no path or port.
         /// </summary>
         internal void start()
         {
@@ -210,6 +210,8 @@ namespace WinCalverex
                     }
                     catch
                     {
+                        // un errore che si ripete non fa girare il ciclo a vuoto
+                        error_sleep();
                     }
                 }
             }
@@ -361,11 +363,10 @@ namespace WinCalverex
                 // questa parte viene eseguita solo se la finestra di dialogo chiude normalmente
                 lock (commQueue)
                 {
+                    // riconnettiamo: contatta_server ha gia' chiuso la connessione
+                    connetti_server();
                     if (msg.risposta == RispostaMessaggio.non_inviata)
                     {
-                        // riconnettiamo
-                        connetti_server();
-
                         if (r == DialogResult.Yes)
                         {
                             // ha scorte
@@ -770,14 +771,14 @@ namespace WinCalverex
                     // calcoli il checksum come somma delle cifre del minsan e delle quantita'
                     for (int i = 0; i < key.Length; i++)
                     {
-                        // Int32.Parse on a single character throws on any non-digit in the key.
-                        // The exception reaches the empty catch in start, which starts the outer
-                        // loop over again.
-                        ufi += Int32.Parse(key[i].ToString());
+                        // solo le cifre: spazi e segni, che TryParse dei lettori accetta, non contano
+                        if (Char.IsDigit(key[i]))
+                            ufi += Int32.Parse(key[i].ToString());
                     }
                     for (int i = 0; i < val.Length; i++)
                     {
-                        ufi += Int32.Parse(val[i].ToString());
+                        if (Char.IsDigit(val[i]))
+                            ufi += Int32.Parse(val[i].ToString());
                     }
                 }
             }
@@ -1013,7 +1014,16 @@ namespace WinCalverex
 
                     while (true)
                     {
-                        read = read_record(fs, 16, packmag_buf);
+                        try
+                        {
+                            read = read_record(fs, 16, packmag_buf);
+                        }
+                        catch
+                        {
+                            // il file aperto in esclusiva va chiuso, o le letture seguenti non lo aprono
+                            fs.Close();
+                            throw;
+                        }
 
                         // ok abbiamo letto tutto correttamente
                         if (read != 16)
@@ -1361,8 +1371,9 @@ namespace WinCalverex
                 }
                 catch
                 {
-                    // An exception does not count toward the 20 tries, so repeated failures loop
-                    // until a read succeeds, returns 0, or falls short 20 times.
+                    // anche un'eccezione conta come tentativo, cosi' un errore che si ripete non
+                    // blocca il thread
+                    ntry++;
                     Thread.Sleep(1000);
                     fs.Seek(pos, SeekOrigin.Begin);
                     // ignora...

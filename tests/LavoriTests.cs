@@ -59,7 +59,8 @@ namespace WinCalverex.Tests
             using (new Banca())
             {
                 Ambiente.Conf("F0001", Banca.Licenza("F0001"));
-                Ambiente.ScriviFarma3("10000001100003", "10000003500001", "10000005000002");
+                // un codice con uno spazio, che il lettore accetta, conta nel checksum solo per le cifre
+                Ambiente.ScriviFarma3("10000001100003", "10000003500001", "10000005000002", "10000007 00001");
                 LeggiWfar lw = new LeggiWfar(Program.Conf.licenza, "F0001", new Messaggi());
                 Thread t = Avvia(lw);
                 try
@@ -68,7 +69,7 @@ namespace WinCalverex.Tests
                     int primo = ChecksumBanca("F0001");
 
                     // quantita' cambiata e prodotto tolto: passano dallo spool
-                    Ambiente.ScriviFarma3("10000001100001", "10000005000002");
+                    Ambiente.ScriviFarma3("10000001100001", "10000005000002", "10000007 00001");
                     Ui.Attendi(() => ChecksumBanca("F0001") != primo && ChecksumBanca("F0001") == ChecksumProgramma(lw));
                     string spool = File.ReadAllText(Path.Combine(Ambiente.Dati, "UFIList.dat"));
                     Assert.Equal(new[] { "00000000000001", "000000000CCCCC" }, spool.TrimEnd('\n').Split('\n').OrderBy(r => r));

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text;
+using System.Threading;
 using Xunit;
 using WinCalverex;
 
@@ -42,8 +43,15 @@ namespace WinCalverex.Tests
             Assert.Equal("00000", h["111111111"]);
 
             // senza il record '#' il magazzino letto non vale
-            File.WriteAllText(Path.Combine(Ambiente.Dati, "UFImag.dat"), "01234567800003\r\n");
+            string p = Path.Combine(Ambiente.Dati, "UFImag.dat");
+            File.WriteAllText(p, "01234567800003\r\n");
             Assert.Null(Leggi());
+
+            // '#' troncato: dopo i tentativi non vale, e il file aperto in esclusiva resta libero
+            File.WriteAllText(p, "01234567800003\r\n#");
+            Assert.Null(Leggi());
+            File.WriteAllText(p, "01234567800003\r\n" + "#".PadRight(14) + "\r\n");
+            Assert.Equal("00003", Leggi()["012345678"]);
         }
 
         [Fact]
@@ -72,6 +80,17 @@ namespace WinCalverex.Tests
             Assert.Equal(2, h.Count);
             Assert.Equal("00002", h["123456789"]);
             Assert.Equal("00004", h["555555555"]);
+
+            // un record piu' lungo del buffer: la lettura finisce dopo i tentativi, senza valere
+            ms.SetLength(ms.Length - 2);
+            ms.Write(new byte[] { 5, 0, 0, 0 }, 0, 4);
+            ms.Write(new byte[1280], 0, 1280);
+            File.WriteAllBytes(Path.Combine(dir, "dat", "mag", "filmag"), ms.ToArray());
+            h = new Hashtable();
+            Thread t = new Thread(() => h = Leggi()) { IsBackground = true };
+            t.Start();
+            Assert.True(t.Join(40000), "la lettura non finisce");
+            Assert.Null(h);
         }
 
         [Fact]
